@@ -8,10 +8,11 @@ namespace BelriVik
 {
     public static class Simbrief
     {
-        private const string UrlAlias = "https://www.simbrief.com/api/xml.fetcher.php?username=";
+        public static string BaseURL = "https://www.simbrief.com/";
+        private static string UrlAlias => BaseURL + "api/xml.fetcher.php?username=";
         public static string Id = "";
         public static string Username = "";
-        private const string UrlId = "https://www.simbrief.com/api/xml.fetcher.php?userid=";
+        private static string UrlId => BaseURL + "api/xml.fetcher.php?userid=";
 
         /// <summary>
         /// Flugplan wird geladen, die Simbrief ID wird gesetzt.

@@ -360,6 +360,8 @@ namespace BelriVik
                         key.SetValue("PilotName", PilotName);
                         key.SetValue("PilotID", PilotID);
                         key.SetValue("httpURL", httpURL);
+                        key.SetValue("SimbriefURL", Simbrief.BaseURL);
+                        key.SetValue("WSGURL", WSG.wsgServer);
                         // Port and interval are written as strings with DWord kind; the registry
                         // API converts them, and LoadConfig reads them back via ToString and
                         // Convert.
@@ -405,6 +407,8 @@ namespace BelriVik
                         PilotName = key.GetValue("PilotName", PilotName).ToString();
                         PilotID = key.GetValue("PilotID", PilotID).ToString();
                         httpURL = key.GetValue("httpURL", httpURL).ToString();
+                        Simbrief.BaseURL = key.GetValue("SimbriefURL", Simbrief.BaseURL).ToString();
+                        WSG.wsgServer = key.GetValue("WSGURL", WSG.wsgServer).ToString();
                         GroupName = key.GetValue("GroupName", GroupName).ToString();
                         ServerName = key.GetValue("ServerName", ServerName).ToString();
                         httpSend = key.GetValue("httpSend", httpSend).ToString();

@@ -38,12 +38,16 @@ namespace BelriVik
         private string _dphxTaskID = string.Empty;
         private string _dphxEventID = string.Empty;
         private string _dphxFileParameter = string.Empty;
+        /// <summary>
+        /// The start-up package's copy in the temp folder, which Select uses instead of downloading.
+        /// </summary>
+        public string DPHXFileInTemp { get; private set; } = string.Empty;
         
-        private const string wsgServer = "https://wesimglide.org/";
+        public static string wsgServer = "https://wesimglide.org/";
         /// <summary>
         /// {0} takes the news type; getEvents passes 1.
         /// </summary>
-        private const string wsgRetrieveNews = wsgServer + "php/RetrieveNewsWSG.php?newsType={0}";
+        private static string wsgRetrieveNews => wsgServer + "php/RetrieveNewsWSG.php?newsType={0}";
         private string _downloadFolder = string.Empty;
         private string _tempDPHXFolder = string.Empty;
 
@@ -88,7 +92,8 @@ namespace BelriVik
                             Directory.CreateDirectory(_tempDPHXFolder);
                         }
                         // Copy the file from parameters to the temp folder
-                        File.Copy(_dphxFileParameter, Path.Combine(_tempDPHXFolder, Path.GetFileName(_dphxFileParameter)), true);
+                        DPHXFileInTemp = Path.Combine(_tempDPHXFolder, Path.GetFileName(_dphxFileParameter));
+                        File.Copy(_dphxFileParameter, DPHXFileInTemp, true);
                     }
                     catch (Exception e)
                     {

@@ -47,7 +47,7 @@ namespace BelriVik
 
                 if (url.Contains("live"))
                 {
-                    if(url.EndsWith("/live"))
+                    if(url.TrimEnd('/').EndsWith("/live"))
                     {
                         url = "/live/index.html";
                     }

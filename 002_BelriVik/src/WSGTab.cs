@@ -26,7 +26,7 @@ namespace BelriVik
         /// <summary>
         /// Every request URL appends a php path to this base, so it must keep its trailing slash.
         /// </summary>
-        private const string wsgServer = "https://wesimglide.org/";
+        private static string wsgServer => WSG.wsgServer;
         /// <summary>
         /// When this names an existing file, getDPHXFileFromWSGAndProcessIt processes that file
         /// instead of downloading; when it is empty, it always downloads.
@@ -58,6 +58,7 @@ namespace BelriVik
         {
             InitializeComponent();
             _wsg = wsg;
+            _dphxFilePathAsParameter = wsg.DPHXFileInTemp;
         }
 
         private void WSGTab_Load(object sender, EventArgs e)
