@@ -91,7 +91,8 @@ namespace BelriVik
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
                 T result = work();
-                if (!IsDisposed) BeginInvoke((Action)(() => done(result)));
+                try { BeginInvoke((Action)(() => done(result))); }
+                catch (InvalidOperationException) { } // the window closed meanwhile
             });
         }
 

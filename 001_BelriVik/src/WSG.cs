@@ -67,10 +67,10 @@ namespace BelriVik
             if (parameter.Length > 1 && !string.IsNullOrEmpty(parameter[1]))
             {   // weclome addon functionality
                 System.Console.WriteLine("parameter " + parameter[1]);
-                // The whole argument is upper-cased before splitting, so values come out
-                // upper-case too: "wsgtaskid=123" gives key WSGTASKID and task ID "123", and a
-                // file path is upper-cased before File.Exists checks it.
-                string[] temp = parameter[1].ToUpper().Trim().Split('=');
+                // Only the key is upper-cased: "wsgtaskid=123" gives key WSGTASKID and task ID
+                // "123", and a file path keeps its case for File.Exists.
+                string[] temp = parameter[1].Trim().Split('=');
+                temp[0] = temp[0].ToUpper();
                 // Exactly two parts are required; an argument with no '=' or with a second '=',
                 // such as a path containing one, sets nothing.
                 if (temp.Length == 2)
