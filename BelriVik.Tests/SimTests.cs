@@ -22,7 +22,7 @@ namespace BelriVik.Tests
                 Assert.True(Sim.IsMSFS2020);
                 Assert.Equal("DG808S", form.tracker.ActiveFlight.AC);
                 Assert.Equal(47.02667, form.tracker.ActiveFlight.LAT, 5);
-                for (int i = 0; i < 60; i++) form.simTimer_Tick(null, null);
+                for (int i = 0; i < 53; i++) form.simTimer_Tick(null, null);
                 Assert.False(form.tracker.IsSimOnline);
                 Assert.Equal(form.tracker.IntervalWaitforSim, TestEnv.Field<System.Windows.Forms.Timer>(form, "simTimer").Interval);
             }
