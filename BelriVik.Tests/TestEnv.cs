@@ -47,6 +47,7 @@ namespace BelriVik.Tests
         {
             string folder = NewFolder();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+            Environment.SetEnvironmentVariable("SIMCONNECT_TRACK", null);
             Directory.CreateDirectory(Sim.FolderWeatherPreset);
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\TALTANOR", false);
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TALTANOR"))
@@ -77,6 +78,14 @@ namespace BelriVik.Tests
         public static object Call(object owner, string name, params object[] args)
         {
             return owner.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, args);
+        }
+
+        /// <summary>
+        /// Runs the window's messages until done, so results of server calls get shown.
+        /// </summary>
+        public static void WaitFor(Func<bool> done)
+        {
+            for (DateTime until = DateTime.Now.AddSeconds(15); !done() && DateTime.Now < until; System.Threading.Thread.Sleep(20)) System.Windows.Forms.Application.DoEvents();
         }
 
         public static string Get(string url)
