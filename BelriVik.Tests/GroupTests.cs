@@ -32,6 +32,21 @@ namespace BelriVik.Tests
         }
 
         [Fact]
+        public void TheServerIsOnlineOnlyWhenItAnswers()
+        {
+            var tracker = TestEnv.NewTracker("http://127.0.0.1:" + TestEnv.FreePort());
+            tracker.CheckServerStatus();
+            Assert.False(tracker.IsServerOnline);
+            using (var server = new Stub("groupserver.py"))
+            {
+                tracker.httpURL = server.URL;
+                tracker.CheckServerStatus();
+                Assert.True(tracker.IsServerOnline);
+                Assert.False(tracker.IsServerGroupExists);
+            }
+        }
+
+        [Fact]
         public void TheServerGetsImperialUnitsAndNoTacticalDataWhenSoSet()
         {
             using (var server = new Stub("groupserver.py"))

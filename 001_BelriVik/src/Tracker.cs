@@ -891,11 +891,11 @@ namespace BelriVik
             catch (Exception ex)
             {
                 Log.AddError(ex, "GetGroupFromServer");
+                throw;
             }
             finally
             {
             }
-            return new TrackerTaskItem();
         }
 
         /// <summary>
@@ -1168,9 +1168,10 @@ namespace BelriVik
         /// </summary>
         public TrackerTaskItem CheckServerStatus()
         {
-            TrackerTaskItem ret = GetGroupFromServer();
+            TrackerTaskItem ret = new TrackerTaskItem();
             try
             {
+                ret = GetGroupFromServer();
                 if (String.IsNullOrWhiteSpace(ret.GN))
                 {
                     IsServerGroupExists = false;
@@ -1193,8 +1194,6 @@ namespace BelriVik
                         IsServerTaskExists = true;
                     }
                 }
-                // GetGroupFromServer catches its own errors, so this is set to true even when the
-                // server was unreachable.
                 IsServerOnline = true;
             }
             catch (Exception)
