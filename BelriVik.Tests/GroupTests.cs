@@ -114,6 +114,8 @@ namespace BelriVik.Tests
                 var task = new JObject { ["CMD"] = "SET", ["TASK"] = "SampleTask", ["TASKDATA"] = File.ReadAllText(Pln), ["GN"] = "EVENING" };
                 Assert.Equal("TRUE", TestEnv.Post(url + "/settask", task.ToString()));
                 Assert.Equal("EVENING", tracker.GroupName);
+                Assert.Equal("EVENING", tracker.ActiveTaskItem.GN);
+                Assert.Equal("EVENING", tracker.ActiveTask.GN);
                 Assert.True(File.Exists(Path.Combine(tracker.TaskFolder, "SampleTask", "SampleTask.pln")));
                 Assert.Equal(File.ReadAllText(Pln), TestEnv.Get(url + "/activetaskpln"));
                 Assert.Equal("SampleTask", (string)JObject.Parse(TestEnv.Get(url + "/activetask"))["Name"]);

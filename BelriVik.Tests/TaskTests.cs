@@ -74,6 +74,19 @@ namespace BelriVik.Tests
         }
 
         [Fact]
+        public void AMarkedFirstWaypointIsTheStartAndTheNextMarkTheFinishAlsoAfterAClear()
+        {
+            var task = new Task(File.ReadAllText(Pln), "TEAM", "");
+            string pln = File.ReadAllText(Pln).Replace("*START", "START");
+            pln = pln.Insert(pln.IndexOf("id=\"FIELD\"") + 4, "*");
+            task.Clear();
+            task.ParseFlightPlan(pln);
+            Assert.Equal(0, task.StartWPIndex);
+            Assert.Equal(4, task.FinishWPIndex);
+            Assert.Equal(0, task.NextWPIndex);
+        }
+
+        [Fact]
         public void TheSimbriefButtonLoadsThePlanOfTheSimbriefUser()
         {
             using (var simbrief = new Stub("simbrief.py"))

@@ -97,6 +97,12 @@ namespace BelriVik.Tests
                     TestEnv.Call(tab, "btnWSGManualTaskLoad_Click", null, null);
                     Assert.Equal("Not found", message.Text);
                     Assert.False(select.Enabled);
+                    id.Text = "12a";
+                    TestEnv.Call(tab, "btnWSGManualTaskLoad_Click", null, null);
+                    Assert.Equal("Not found", message.Text);
+                    id.Text = "99999999999";
+                    TestEnv.Call(tab, "btnWSGDownloadAndSet_Click", null, null);
+                    Assert.False(form.tracker.IsTaskLoaded);
                 }
             }
         }

@@ -101,7 +101,11 @@ namespace BelriVik
                         for (int i = 0; i < count; i++)
                         {
                             string groupName = key.GetValue($"GroupName_{i}", "").ToString();
-                            string secret = Encryption.Decrypt(key.GetValue($"Secret_{i}", "").ToString());
+                            // A secret that cannot be decrypted is read as empty, so the groups after it
+                            // are still read and a later Write keeps them.
+                            string secret = "";
+                            try { secret = Encryption.Decrypt(key.GetValue($"Secret_{i}", "").ToString()); }
+                            catch (Exception ex) { Log.AddError("Error reading from registry: " + ex.Message); }
 
                             groups.Add(new Groups { GroupName = groupName, Secret = secret });
                         }

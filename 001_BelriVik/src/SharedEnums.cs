@@ -78,7 +78,7 @@ namespace BelriVik
         WATER = 27,
         POND = 28,
         LAKE = 29,
-        RIVER = 20,
+        RIVER = 30,
         PAINT = 32,
         UNKNOWN = 254,
         UNDEFINED = 255

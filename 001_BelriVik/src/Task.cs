@@ -99,11 +99,14 @@ namespace BelriVik
         }
 
         /// <summary>
-        /// Resets the task to empty. The flags, index and flown distances are left to Reset.
+        /// Resets the task to empty, with no start or finish picked, so a new plan can be parsed.
+        /// The flags, index and flown distances are left to Reset.
         /// </summary>
         public void Clear()
         {
             Waypoints?.Clear();
+            StartWPIndex = -1;
+            FinishWPIndex = -1;
             Name = "";
             GN = "";
             IsAATTask = false;
@@ -193,9 +196,7 @@ namespace BelriVik
                 if (id.StartsWith("*"))
                 {
                     // The first '*' waypoint becomes the start and the next one the finish.
-                    // Because the test is <= 0, a '*' at index 0 does not block a later '*' from
-                    // also being taken as the start.
-                    if (StartWPIndex <= 0)
+                    if (StartWPIndex < 0)
                     {
                         waypoint.IsStart = true;
                         // Waypoints.Count is the index this waypoint will get once added. Entries

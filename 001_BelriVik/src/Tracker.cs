@@ -354,7 +354,7 @@ namespace BelriVik
             {
                 using (RegistryKey CU = Registry.CurrentUser.OpenSubKey("Software", true))
                 {
-                    CU.CreateSubKey("TALTANOR");
+                    CU.CreateSubKey("TALTANOR").Dispose();
                     using (RegistryKey key = CU.OpenSubKey("TALTANOR", true))
                     {
                         key.SetValue("PilotName", PilotName);
@@ -438,9 +438,6 @@ namespace BelriVik
                         MainFormY = (int)key.GetValue("MainFormY", 100);
                         MainFormWidth = (int)key.GetValue("MainFormWidth", 700);
                         MainFormHeight = (int)key.GetValue("MainFormHeight", 494);
-                        // Set before the fallback below, so with an invalid TaskFolder the flights
-                        // path is not under the fallback folder.
-                        Recorder.PathFlights = System.IO.Path.Combine(TaskFolder, "Flights");
                     }
                 }
             }
@@ -460,6 +457,7 @@ namespace BelriVik
                 }
                 WhazzupFile = System.IO.Path.Combine(TaskFolder, "Whazzup-ivao.txt");
                 JsonFile = System.IO.Path.Combine(TaskFolder, "TALTANOR-Tracker.json");
+                Recorder.PathFlights = System.IO.Path.Combine(TaskFolder, "Flights");
 
                 if (!System.IO.Directory.Exists(TaskFolder)) System.IO.Directory.CreateDirectory(TaskFolder);
             }
@@ -1279,6 +1277,8 @@ namespace BelriVik
                     if (GetTaskFromLocal(System.IO.Path.Combine(taskPath, taskItem.TASK + ".pln")))
                     {
                         GroupName = String.IsNullOrWhiteSpace(taskItem.GN) ? GroupName : taskItem.GN;
+                        ActiveTaskItem.GN = GroupName;
+                        ActiveTask.GN = GroupName;
                         ActiveTaskItem.WEATHER = taskItem.WEATHER;
                         ActiveTaskItem.WEATHERDATA = taskItem.WEATHERDATA;
                         ActiveTaskItem.TASKINFO = taskItem.TASKINFO;

@@ -37,6 +37,7 @@ namespace BelriVik
             ID = "";
             TASK = "";
             TASKDATA = "";
+            TASKDATAJSON = "";
             TASKINFO = "";
             WEATHER = "";
             WEATHERDATA = "";

@@ -296,6 +296,8 @@ namespace BelriVik
                 catch (Exception ex)
                 {
                     Log.AddError(ex);
+                    // A partly written package is removed, so the next call downloads it again.
+                    if (File.Exists(fullFileName)) File.Delete(fullFileName);
                     Console.WriteLine("Error retrieving DPHX file: " + ex.Message);
                     WSGServerError?.Invoke(this, new WSGEventArgs("Error retrieving DPHX file: " + ex.Message));
                 }

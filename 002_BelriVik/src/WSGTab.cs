@@ -87,7 +87,7 @@ namespace BelriVik
             }
             else
             {
-                lblWSGTaskDetails.Text = _wsg.Selected.Subtitle + Environment.NewLine + "Group: " + _wsg.Selected.Credits + Environment.NewLine + _wsg.Selected.Comments + Environment.NewLine + "Event published on " + _wsg.retrieveFormattedDate(_wsg.Selected.Published.ToLocalTime(), false);
+                lblWSGTaskDetails.Text = _wsg.Selected.Subtitle + Environment.NewLine + "Group: " + _wsg.Selected.Credits + Environment.NewLine + formatDescription(_wsg.Selected.Comments) + Environment.NewLine + "Event published on " + _wsg.retrieveFormattedDate(_wsg.Selected.Published.ToLocalTime(), false);
                 txtWSGTaskID.Text = string.Format("{0}", _wsg.Selected.EntrySeqID);
                 btnWSGDownloadAndSet.Enabled = true;
                 lblWSGTaskFetchMessage.Text = "Available";
@@ -364,9 +364,18 @@ namespace BelriVik
         {
             if (txtWSGTaskID.Text != string.Empty)
             {
-                // The KeyPress filter limits typed text to digits. Success is judged afterwards by
-                // whether getTaskDetails left the ID box non-empty.
-                getTaskDetails(int.Parse(txtWSGTaskID.Text));
+                // The KeyPress filter limits typed text to digits; pasted text that is no int
+                // clears the box like an unknown task. Success is judged afterwards by whether
+                // getTaskDetails left the ID box non-empty.
+                if (int.TryParse(txtWSGTaskID.Text, out int entrySeqID))
+                {
+                    getTaskDetails(entrySeqID);
+                }
+                else
+                {
+                    txtWSGTaskID.Text = string.Empty;
+                    lblWSGTaskDetails.Text = string.Empty;
+                }
                 if (txtWSGTaskID.Text != string.Empty)
                 {
                     lblWSGTaskFetchMessage.Text = "Available";
@@ -403,8 +412,8 @@ namespace BelriVik
         private void btnWSGDownloadAndSet_Click(object sender, EventArgs e)
         {
             // The ID box holds either the typed number or the EntrySeqID that write put there for
-            // a listed event.
-            if (txtWSGTaskID.Text != string.Empty)
+            // a listed event. Text that is no int starts nothing.
+            if (int.TryParse(txtWSGTaskID.Text, out int taskID))
             {
                 string groupFromEvent = string.Empty;
                 WSGNewsEntry selectedEvent = null;
@@ -420,7 +429,7 @@ namespace BelriVik
                 }
                                                                 
                 // Call the method to download and process the zip file
-                getDPHXFileFromWSGAndProcessIt(int.Parse(txtWSGTaskID.Text), groupFromEvent);                
+                getDPHXFileFromWSGAndProcessIt(taskID, groupFromEvent);                
             }
         }
 
