@@ -103,7 +103,7 @@ namespace BelriVik.Tests
             tracker.UpdateActiveFlight(sample);
             Assert.False(tracker.ActiveTask.IsEngine);
             sample.Engine = 0;
-            sample.latidude = 47.025;
+            sample.latitude = 47.025;
             tracker.UpdateActiveFlight(sample);
             Assert.True(tracker.ActiveTask.IsStarted);
             sample.Engine = 1;

@@ -103,7 +103,7 @@ namespace BelriVik.Tests
         /// </summary>
         public static AircraftDataStruct Sample(double lat, double lon, double alt, bool onGround = false, double gs = 30)
         {
-            return new AircraftDataStruct { AircraftTitle = "DG808S", AircraftModel = "DG808S", latidude = lat, longitude = lon, Altitude = alt,
+            return new AircraftDataStruct { AircraftTitle = "DG808S", AircraftModel = "DG808S", latitude = lat, longitude = lon, Altitude = alt,
                 Groundspeed = gs, SimOnGround = onGround ? 1 : 0, TotalWeight = 450 };
         }
     }

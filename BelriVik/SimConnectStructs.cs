@@ -33,7 +33,7 @@ namespace BelriVik
         public string AircraftModel;
         public double Heading;
         public double longitude;
-        public double latidude;
+        public double latitude;
         public double AirspeedIndicated;
         public double AirspeedTrue;
         public double Groundspeed;

@@ -605,7 +605,7 @@ namespace BelriVik
             ActiveFlight.AC = simData.AircraftTitle;
             ActiveFlight.MODEL = simData.AircraftModel;
             ActiveFlight.LON = simData.longitude;
-            ActiveFlight.LAT = simData.latidude;
+            ActiveFlight.LAT = simData.latitude;
             ActiveFlight.IAS = Nav.MsToKph(simData.AirspeedIndicated);
             ActiveFlight.GS = Nav.MsToKph(simData.Groundspeed);
             ActiveFlight.VS = simData.VerticalSpeed;
@@ -653,7 +653,7 @@ namespace BelriVik
                 // Snapshot before Update so task start, finish and too high/low transitions can be
                 // detected by comparing the two states.
                 prevTask = (Task)ActiveTask.Clone();
-                ActiveTask.Update(simData.latidude, simData.longitude, simData.Altitude);
+                ActiveTask.Update(simData.latitude, simData.longitude, simData.Altitude);
 
                 ActiveFlight.TSK_DIS = ActiveTask.DistanceAircraftToFinish();
                 ActiveFlight.TSK_DIS_WP = ActiveTask.DistanceAircraftToNextWP();
@@ -1040,8 +1040,8 @@ namespace BelriVik
 
             try
             {
-                string strPath = Simbrief.GetFlightplan(Id);
-                if(String.IsNullOrEmpty(strPath))
+                string flightplan = Simbrief.GetFlightplan(Id);
+                if(String.IsNullOrEmpty(flightplan))
                 {
                     return false;
                 }
@@ -1050,7 +1050,7 @@ namespace BelriVik
                 IsTaskLoaded = false;
                 ActiveTaskItem.GN = GroupName;
                 ActiveTaskItem.ID = PilotID;
-                ActiveTaskItem.TASKDATA = strPath;
+                ActiveTaskItem.TASKDATA = flightplan;
                 ActiveTask = new Task(ActiveTaskItem.TASKDATA, GroupName, Version);
                 ActiveTaskItem.TASKDATAJSON = TaskToJson(ActiveTask);
                 ActiveTaskItem.TASK = ActiveTask.Name;

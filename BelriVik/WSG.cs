@@ -69,15 +69,15 @@ namespace BelriVik
                 System.Console.WriteLine("parameter " + parameter[1]);
                 // Only the key is upper-cased: "wsgtaskid=123" gives key WSGTASKID and task ID
                 // "123", and a file path keeps its case for File.Exists.
-                string[] temp = parameter[1].Trim().Split('=');
-                temp[0] = temp[0].ToUpper();
+                string[] keyValue = parameter[1].Trim().Split('=');
+                keyValue[0] = keyValue[0].ToUpper();
                 // Exactly two parts are required; an argument with no '=' or with a second '=',
                 // such as a path containing one, sets nothing.
-                if (temp.Length == 2)
+                if (keyValue.Length == 2)
                 {
-                    if (temp[0] == "WSGTASKID") _dphxTaskID = temp[1];
-                    if (temp[0] == "WSGEVENTID") _dphxEventID = temp[1];
-                    if (temp[0] == "WSGDPHXFILE") _dphxFileParameter = temp[1];
+                    if (keyValue[0] == "WSGTASKID") _dphxTaskID = keyValue[1];
+                    if (keyValue[0] == "WSGEVENTID") _dphxEventID = keyValue[1];
+                    if (keyValue[0] == "WSGDPHXFILE") _dphxFileParameter = keyValue[1];
                 }
                 // A named package file that exists is copied into the temp folder, overwriting a
                 // same-named copy, so it sits where downloaded packages go; copy failures are
@@ -145,7 +145,7 @@ namespace BelriVik
                     }
                 }
                 // process answer
-                WSGEvents = ConvertJsonToDataTable(responseText);
+                WSGEvents = ConvertJsonToNewsEntries(responseText);
             }
 
             catch (Exception e)
@@ -455,7 +455,7 @@ namespace BelriVik
         /// to text, the new list; any other status throws with the server's message, and that
         /// throw, a missing key or bad JSON all end in an empty list.
         /// </summary>
-        private List<WSGNewsEntry> ConvertJsonToDataTable(string jsonResponse)
+        private List<WSGNewsEntry> ConvertJsonToNewsEntries(string jsonResponse)
         {
             try
             {

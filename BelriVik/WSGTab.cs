@@ -3,7 +3,7 @@
  * types. It turns the chosen task into a WSGEventArgs and raises it through WSGTaskSelected.
  * Choosing a list entry, or loading a typed number with Get Info, fills the details box and
  * enables Select. Select downloads the task package into TempDPHX under the download folder,
- * extracts its .pln, .wpr and .dph entries into an Extracted subfolder, and reads a group value
+ * extracts its .pln, .wpr and .dph entries into an Extracted subfolder, and reads the event link
  * from the .dph XML. The None and Manual toggles reset the list selection, the details and the
  * status image. lbWSGEvents and the WSGEvents field are filled in the same order, so a list index
  * also indexes WSGEvents.
@@ -49,8 +49,8 @@ namespace BelriVik
         private WSG _wsg = null;
 
         /// <summary>
-        /// Raised only after processDPHXFile returns a result; handlers receive the team ID, the
-        /// extracted paths and the group value.
+        /// Raised only after processDPHXFile returns a result; handlers receive the group name, the
+        /// extracted paths and the event link.
         /// </summary>
         public event EventHandler<WSGEventArgs> WSGTaskSelected;
 
@@ -252,7 +252,7 @@ namespace BelriVik
 
         }
 
-        private List<WSGNewsEntry> ConvertJsonToDataTable(string jsonResponse)
+        private List<WSGNewsEntry> ConvertJsonToNewsEntries(string jsonResponse)
         {
             List<WSGNewsEntry> entries = new List<WSGNewsEntry>();
             var jsonResult = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsonResponse);
@@ -422,8 +422,8 @@ namespace BelriVik
                 if (lbWSGEvents.SelectedIndex > -1)
                 {
                     // A listed event supplies its Credits as the group. For a manual task the
-                    // group stays empty, so processDPHXFile uses the "WSG" task label as the team
-                    // ID.
+                    // group stays empty, so processDPHXFile uses the "WSG" task label as the group
+                    // name.
                     selectedEvent = WSGEvents[lbWSGEvents.SelectedIndex];
                     groupFromEvent = selectedEvent.Credits;
                 }
@@ -499,7 +499,7 @@ namespace BelriVik
             if (dphxFilePath != string.Empty)
             {
                 // For example, task 1234 with no group passes "WSG1234", and processDPHXFile uses
-                // it as the team ID.
+                // it as the group name.
                 WSGEventArgs eventArgs = processDPHXFile(dphxFilePath, string.Format("WSG{0}", taskID), groupFromEvent);
                 if (eventArgs != null)
                 {
@@ -525,8 +525,8 @@ namespace BelriVik
         {
             string pln_path = string.Empty;
             string wpr_path = string.Empty;
-            string bgl_filename = string.Empty;
-            string bgl_folder = string.Empty;
+            string urlGroupEventPost = string.Empty;
+            string dphFile = string.Empty;
 
             try
             {
@@ -569,10 +569,10 @@ namespace BelriVik
 
                     foreach (ZipArchiveEntry entry in archive.Entries)
                     {
-                        string entryPathExtannded = Path.Combine(extractPath, entry.FullName);
+                        string extractedFilePath = Path.Combine(extractPath, entry.FullName);
 
                         // Only entries that resolve inside the extraction folder are extracted
-                        if (!Path.GetFullPath(entryPathExtannded).StartsWith(extractRoot, StringComparison.OrdinalIgnoreCase))
+                        if (!Path.GetFullPath(extractedFilePath).StartsWith(extractRoot, StringComparison.OrdinalIgnoreCase))
                         {
                             // Entries whose combined path resolves outside the folder, such as
                             // "../x.pln", are skipped without extracting.
@@ -581,29 +581,29 @@ namespace BelriVik
                         
                         if (entry.FullName.EndsWith(".pln", StringComparison.OrdinalIgnoreCase))
                         {
-                            entry.ExtractToFile(entryPathExtannded, true);
-                            pln_path = entryPathExtannded;
+                            entry.ExtractToFile(extractedFilePath, true);
+                            pln_path = extractedFilePath;
                         }
                         else if (entry.FullName.EndsWith(".wpr", StringComparison.OrdinalIgnoreCase))
                         {
-                            entry.ExtractToFile(entryPathExtannded, true);
-                            wpr_path = entryPathExtannded;
+                            entry.ExtractToFile(extractedFilePath, true);
+                            wpr_path = extractedFilePath;
                         }
                         else if (entry.FullName.EndsWith(".dph", StringComparison.OrdinalIgnoreCase))
                         {
-                            entry.ExtractToFile(entryPathExtannded, true);
-                            bgl_folder = entryPathExtannded;
+                            entry.ExtractToFile(extractedFilePath, true);
+                            dphFile = extractedFilePath;
 
-                            if (File.Exists(entryPathExtannded))
+                            if (File.Exists(extractedFilePath))
                             {
-                                var dphXml = System.Xml.Linq.XDocument.Load(entryPathExtannded);
+                                var dphXml = System.Xml.Linq.XDocument.Load(extractedFilePath);
                                 // Searches the whole document; when no such element exists,
-                                // bgl_filename stays empty.
+                                // urlGroupEventPost stays empty.
                                 var groupElement = dphXml.Descendants("URLGroupEventPost").FirstOrDefault();
 
                                 if (groupElement != null)
                                 {
-                                    bgl_filename = groupElement.Value;
+                                    urlGroupEventPost = groupElement.Value;
                                 }
                             }
                         }
@@ -616,21 +616,21 @@ namespace BelriVik
                 return null;
             }
 
-            // Determine the team ID to use
-            string teamID = string.Empty;
+            // Determine the group name to use
+            string groupName = string.Empty;
 
             // A group name from a listed event takes priority; manual tasks fall back to the "WSG"
             // task label.
             if (groupFromEvent == string.Empty)
             {
-                teamID = taskID;
+                groupName = taskID;
             }
             else
             {
-                teamID = groupFromEvent;
+                groupName = groupFromEvent;
             }
             
-            return new WSGEventArgs(teamID, pln_path, wpr_path, bgl_filename);
+            return new WSGEventArgs(groupName, pln_path, wpr_path, urlGroupEventPost);
         }
 
         /// <summary>
