@@ -113,8 +113,7 @@ namespace BelriVik
                            Math.Cos(DegreesToRadians(p1.Latitude)) * Math.Cos(DegreesToRadians(p2.Latitude)) *
                            Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
                 double b = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
-                double d = EarthRadiusMeters * b;
-                distance = d;
+                distance = EarthRadiusMeters * b;
             }
             catch (Exception)
             {

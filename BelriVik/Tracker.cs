@@ -75,7 +75,7 @@ namespace BelriVik
 
         public string PilotID = "";
         public string PilotName = "";
-        public string GroupName = "GLOBAL";
+        public string GroupName = DefaultGroup;
         public string ServerName = "SOUTH EAST ASIA";
         public int httpPort = 55055;
 
@@ -154,8 +154,7 @@ namespace BelriVik
         {
             try
             {
-                TrackerTaskItem ct = Newtonsoft.Json.JsonConvert.DeserializeObject<TrackerTaskItem>(data);
-                return ct;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<TrackerTaskItem>(data);
             }
             catch (Exception ex)
             {
@@ -189,8 +188,7 @@ namespace BelriVik
             }
             try
             {
-                TrackerItems m = Newtonsoft.Json.JsonConvert.DeserializeObject<TrackerItems>(data);
-                return m;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<TrackerItems>(data);
             }
             catch (Exception ex)
             {
@@ -1209,7 +1207,7 @@ namespace BelriVik
         /// </summary>
         public string SetTaskToServer(TrackerTaskItem newTask)
         {
-            string ret = "FALSE";
+            string ret = HttpFalse;
             try
             {
                 Task task = new Task(newTask.TASKDATA, GroupName, Version);

@@ -249,9 +249,7 @@ namespace BelriVik
         {
             // Downloads a task's DPHX package as WSG followed by the task ID and ".dphx" in the
             // temp folder, e.g. task 42 gives WSG42.dphx, and returns true once that file exists.
-            string url = string.Format($"{wsgServer}php/GetTaskDPHX.php?entrySeqID={taskID}");
-
-            string dphxFile = string.Empty;
+            string url = $"{wsgServer}php/GetTaskDPHX.php?entrySeqID={taskID}";
 
             // Ensure the temp folder exists
             if (!Directory.Exists(_tempDPHXFolder))
@@ -484,13 +482,9 @@ namespace BelriVik
 
         private string formatDescription(string description)
         {
-            string formattedDescription = string.Empty;
-
             // Replaces each literal ($*$) marker with a line break, e.g. "Lift($*$)Wind" becomes
             // two lines.
-            formattedDescription = description.Replace(@"($*$)", Environment.NewLine);
-
-            return formattedDescription;
+            return description.Replace(@"($*$)", Environment.NewLine);
         }
 
         /// <summary>

@@ -201,11 +201,7 @@ namespace BelriVik
         /// </summary>
         private string formatDescription(string description)
         {
-            string returnValue = string.Empty;
-
-            returnValue = description.Replace("($*$)", Environment.NewLine);
-
-            return returnValue;
+            return description.Replace("($*$)", Environment.NewLine);
         }
 
 
