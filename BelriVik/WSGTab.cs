@@ -595,11 +595,11 @@ namespace BelriVik
                                 var dphXml = System.Xml.Linq.XDocument.Load(extractedFilePath);
                                 // Searches the whole document; when no such element exists,
                                 // urlGroupEventPost stays empty.
-                                var groupElement = dphXml.Descendants("URLGroupEventPost").FirstOrDefault();
+                                var urlGroupEventPostElement = dphXml.Descendants("URLGroupEventPost").FirstOrDefault();
 
-                                if (groupElement != null)
+                                if (urlGroupEventPostElement != null)
                                 {
-                                    urlGroupEventPost = groupElement.Value;
+                                    urlGroupEventPost = urlGroupEventPostElement.Value;
                                 }
                             }
                         }
